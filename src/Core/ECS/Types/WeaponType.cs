@@ -1,0 +1,10 @@
+namespace Elbevo.Core.ECS.Types
+{
+    public enum WeaponType
+    {
+        None,
+        Pistol,
+        Grenade,
+        Bazooka
+    }
+}

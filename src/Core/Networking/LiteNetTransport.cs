@@ -1,0 +1,6 @@
+namespace Elbevo.Core.Networking
+{
+    public class LiteNetTransport
+    {
+    }
+}

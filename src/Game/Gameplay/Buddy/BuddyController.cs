@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Elbevo.Game.Gameplay.Buddy
+{
+    public class BuddyController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Elbevo.UI.Screens
+{
+    public enum CurrentLobbyConfig
+    {
+        None,
+        Host,
+        Join,
+        HostStarted
+    }
+}
