@@ -79,6 +79,7 @@ namespace Reflex.Core
     public static class SceneInjector
     {
         internal static Container _project;
+        public static Container Project => _project;
 
         internal static void Inject(Scene scene)
         {

@@ -240,20 +240,13 @@ namespace UnityEngine
             SynchronizationContext.SetSynchronizationContext(s_context);
         }
 
+        /// <summary>
+        /// As in Unity: scenes asked for last frame load first, then Start and Update run, then the
+        /// continuations posted before this frame, then OnGUI.
+        /// </summary>
         public static void Frame()
         {
-            for (var n = s_context._queue.Count; n > 0 && s_context._queue.TryDequeue(out var work); n--)
-            {
-                try
-                {
-                    work.Item1(work.Item2);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-
+            var posted = s_context._queue.Count;
             SceneManager.LoadPending();
             foreach (var behaviour in Behaviours())
             {
@@ -267,6 +260,18 @@ namespace UnityEngine
 
                 if (!behaviour._destroyed && behaviour.gameObject.activeSelf)
                     behaviour.Call("Update");
+            }
+
+            for (; posted > 0 && s_context._queue.TryDequeue(out var work); posted--)
+            {
+                try
+                {
+                    work.Item1(work.Item2);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
 
             GUI._labels.Clear();
@@ -417,7 +422,18 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => _active;
 
-        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => s_pending.Add((name, mode));
+        /// <summary>
+        /// The loaded scene of that name, or null.
+        /// </summary>
+        public static Scene GetSceneByName(string name) => _loaded.Find(s => s.name == name);
+
+        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            if (s_builders.ContainsKey(name))
+                s_pending.Add((name, mode));
+            else
+                Debug.Log($"Scene '{name}' couldn't be loaded: no builder is registered under that name.");
+        }
 
         public static void UnloadSceneAsync(string name)
         {
