@@ -5,8 +5,6 @@ using System.Text;
 using Elbevo.Core.ECS.Entities;
 using Elbevo.Core.Networking;
 using Elbevo.Game;
-using Elbevo.Game.Gameplay;
-using Elbevo.Game.Gameplay.Buddy;
 using Elbevo.Services;
 using Elbevo.Services.Installers;
 using Elbevo.Services.Mock;
@@ -55,24 +53,7 @@ namespace Elbevo.Tests
         public void ObjectPoolFillsItsPoolsInactiveAndEventPoolHandsObjectsOut()
         {
             ObjectPool pool = null;
-            TestScene.Load(() =>
-            {
-                GameObject Prefab(string name)
-                {
-                    var prefab = new GameObject(name);
-                    prefab.SetActive(false);
-                    return prefab;
-                }
-
-                pool = new GameObject("Pool").AddComponent<ObjectPool>()
-                    .SetField("boxScript", Prefab("Box").AddComponent<BoxScript>())
-                    .SetField("buddyController", Prefab("Buddy").AddComponent<BuddyController>())
-                    .SetField("itemPrefab", Prefab("Item").AddComponent<Item>())
-                    .SetField("projectile", Prefab("Projectile").AddComponent<ProjectileScript>())
-                    .SetField("hitScan", Prefab("HitScan").AddComponent<HitScanScript>())
-                    .SetField("vehicle", Prefab("Vehicle").AddComponent<VehicleScript>())
-                    .SetField("baseManager", Prefab("Base").AddComponent<BaseManager>());
-            });
+            TestScene.Load(() => pool = Scenes.ObjectPool());
 
             var clones = SceneManager.GetActiveScene().GetRootGameObjects().Where(o => o.name.EndsWith("(Clone)")).ToList();
             Assert.Equal(100 + 16 + 50 + 20 + 64 + 16 + 4, clones.Count);

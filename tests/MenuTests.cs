@@ -4,42 +4,24 @@ using System.Threading.Tasks;
 using Elbevo.Services;
 using Elbevo.Services.Interfaces;
 using Elbevo.Services.Models;
-using Microsoft.AspNetCore.Builder;
 using Reflex.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UIElements;
 using Xunit;
+using static Elbevo.Tests.TestScene;
 
 namespace Elbevo.Tests
 {
-    /// <summary>
-    /// The menu as the example composes it, against the lobby stand-in on a free loopback port.
-    /// </summary>
-    public class MenuTests : IDisposable
+    public class MenuTests : ServerTest
     {
-        // Started and stopped off the engine's main thread, whose continuations wait for a frame.
-        private readonly WebApplication _hub =
-            Task.Run(() => LobbyServer.Start(new[] { "--urls", "http://127.0.0.1:0", "--GameServer:Port", "9999" })).Result;
-        private string Url => _hub.Urls.First() + "/lobby";
-
         public MenuTests()
         {
-            Scenes.Register(Url);
-            Engine.Reset();
             SceneManager.LoadScene("Bootstrap");
             Until("inputText");
             Engine.Command("join Gamepad");
             Until("hostButton");
         }
-
-        public void Dispose()
-        {
-            Engine.Reset();
-            Task.Run(() => _hub.StopAsync()).Wait();
-        }
-
-        private static void Until(string shown) => Assert.True(Engine.RunUntil(() => Engine.Screen().Contains(shown)), Engine.Screen());
 
         private static int PlayerRows() => Engine.Screen().Split(Environment.NewLine).Count(l => l.StartsWith("[ui]  Player "));
 
@@ -99,7 +81,7 @@ namespace Elbevo.Tests
         {
             Engine.Command("click hostButton");
             Until("startGameButton");
-            Task.Run(() => _hub.StopAsync()).Wait();
+            Task.Run(() => _servers.StopAsync()).Wait();
 
             Engine.Command("click leaveCurrentLobbyButton");
 
@@ -123,9 +105,9 @@ namespace Elbevo.Tests
 
             Assert.True(Engine.RunUntil(() => asked && SceneManager.GetSceneByName("MainMenu") == null));
             var kept = SceneInjector.Project.Resolve<IConnectionInfoProvider>().GameServerInfo;
-            Assert.Equal(("localhost", 9999), (kept.Ip, kept.Port));
+            Assert.Equal(("localhost", GamePort), (kept.Ip, kept.Port));
             Assert.True(Engine.RunUntil(() => allocated != null));
-            Assert.Equal(9999, allocated.Port);
+            Assert.Equal(GamePort, allocated.Port);
             other.Stop();
         }
     }

@@ -228,7 +228,7 @@ namespace UnityEngine
         private static bool s_quit;
 
         /// <summary>
-        /// Unloads every scene and makes the calling thread the main thread.
+        /// Unloads every scene and starts a new main-thread queue.
         /// </summary>
         public static void Reset()
         {
@@ -237,14 +237,33 @@ namespace UnityEngine
             SceneManager._active = null;
             Reflex.Core.SceneInjector._project = null;
             s_context = new MainThreadContext();
+        }
+
+        /// <summary>
+        /// Frames and commands run with the main-thread context, so what they await comes back to
+        /// a later frame.
+        /// </summary>
+        private static void OnMainThread(Action work)
+        {
+            var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(s_context);
+            try
+            {
+                work();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         /// <summary>
         /// As in Unity: scenes asked for last frame load first, then Start and Update run, then the
         /// continuations posted before this frame, then OnGUI.
         /// </summary>
-        public static void Frame()
+        public static void Frame() => OnMainThread(RunFrame);
+
+        private static void RunFrame()
         {
             var posted = s_context._queue.Count;
             SceneManager.LoadPending();
@@ -322,7 +341,9 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> Behaviours() => Objects<MonoBehaviour>().ToList();
 
-        public static void Command(string line)
+        public static void Command(string line) => OnMainThread(() => Execute(line));
+
+        private static void Execute(string line)
         {
             var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
@@ -384,6 +405,7 @@ namespace UnityEngine
             lines.AddRange(Objects<TMPro.TMP_InputField>().Select(f => $"[input] {f.name}: {f.text}"));
             lines.AddRange(Objects<TMPro.TextMeshProUGUI>().Select(t => $"[text] {t.name}: {t.text}"));
             lines.AddRange(GUI._labels.Select(l => $"[label] {l}"));
+            lines.AddRange(Objects<Camera>().Select(c => $"[camera] {c.name} at {c.transform.position}, turned {c.transform.eulerAngles}"));
             lines.AddRange(Objects<MeshFilter>().Where(f => f.mesh != null)
                 .Select(f => $"[mesh] {f.name}: {f.mesh.vertices.Length} vertices, {f.mesh.triangles.Length / 3} triangles"));
             return string.Join(Environment.NewLine, lines);

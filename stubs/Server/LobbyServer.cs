@@ -1,4 +1,4 @@
-// Stand-in for the lobby service: an in-memory ASP.NET Core SignalR hub at /lobby. A player is a
+// Stand-in for the lobby service, with the game server beside it: an in-memory ASP.NET Core SignalR hub at /lobby. A player is a
 // connection, named by the sub and name claims of its access token (read, not verified).
 using System.Text.Json;
 using Microsoft.AspNetCore.SignalR;
@@ -15,8 +15,8 @@ public class Lobby
 }
 
 /// <summary>
-/// Settings: urls (default http://localhost:5080), GameServer:Host and GameServer:Port, the address
-/// handed out when a game starts.
+/// Settings: urls (default http://localhost:5080), GameServer:Host (the address handed out when a
+/// game starts) and GameServer:Port (default 9050; 0 takes a free one).
 /// </summary>
 public static class LobbyServer
 {
@@ -28,7 +28,9 @@ public static class LobbyServer
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
         builder.Services.AddSignalR();
         builder.Services.AddSingleton(new List<Lobby>());
+        builder.Services.AddSingleton(new GameServer(int.Parse(builder.Configuration["GameServer:Port"] ?? "9050")));
         var app = builder.Build();
+        app.Lifetime.ApplicationStopping.Register(app.Services.GetRequiredService<GameServer>().Stop);
         app.MapHub<LobbyHub>("/lobby");
         app.Start();
         return app;
@@ -37,7 +39,7 @@ public static class LobbyServer
     public static void Main(string[] args) => Start(args).WaitForShutdown();
 }
 
-public class LobbyHub(List<Lobby> lobbies, IConfiguration settings) : Hub
+public class LobbyHub(List<Lobby> lobbies, IConfiguration settings, GameServer gameServer) : Hub
 {
     private Member Caller()
     {
@@ -108,7 +110,7 @@ public class LobbyHub(List<Lobby> lobbies, IConfiguration settings) : Hub
             return new { Success = false, Message = "Only the host starts the game" };
         lock (lobbies)
             lobbies.Remove(lobby);
-        var server = new { Ip = settings["GameServer:Host"] ?? "localhost", Port = int.Parse(settings["GameServer:Port"] ?? "9050") };
+        var server = new { Ip = settings["GameServer:Host"] ?? "localhost", Port = gameServer.Port };
         await Clients.Group(lobby.Id.ToString()).SendAsync("GameAllocated", server);
         return new { Success = true };
     }
