@@ -54,8 +54,6 @@ namespace UnityEngine.InputSystem
 
         public readonly struct CallbackContext
         {
-            public InputAction action { get; }
-            internal CallbackContext(InputAction action) => this.action = action;
         }
 
         public T ReadValue<T>() where T : struct
@@ -67,7 +65,7 @@ namespace UnityEngine.InputSystem
         internal void Perform()
         {
             if (_map._enabled)
-                performed?.Invoke(new CallbackContext(this));
+                performed?.Invoke(new CallbackContext());
         }
     }
 

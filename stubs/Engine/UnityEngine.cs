@@ -193,10 +193,7 @@ namespace UnityEngine
         /// </summary>
         public static T SetField<T>(this T target, string field, object value) where T : Object
         {
-            var type = target.GetType();
-            while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-                type = type.BaseType;
-            type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
             return target;
         }
     }
@@ -335,9 +332,9 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<T> Objects<T>(bool activeOnly = true) =>
+        internal static IEnumerable<T> Objects<T>() =>
             SceneManager._loaded.Append(SceneManager._dontDestroyOnLoad).SelectMany(s => s._objects).ToList()
-                .Where(o => o.activeSelf || !activeOnly).SelectMany(o => o._components.OfType<T>());
+                .Where(o => o.activeSelf).SelectMany(o => o._components.OfType<T>());
 
         private static List<MonoBehaviour> Behaviours() => Objects<MonoBehaviour>().ToList();
 
