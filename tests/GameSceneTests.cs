@@ -13,9 +13,7 @@ namespace Elbevo.Tests
         [Fact]
         public void MenuStartConnectsToTheAllocatedServer()
         {
-            SceneManager.LoadScene("Bootstrap");
-            Until("inputText");
-            Engine.Command("join Gamepad");
+            OpenMenu();
             Engine.Command("click hostButton");
             Until("startGameButton");
 

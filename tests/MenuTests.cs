@@ -17,10 +17,7 @@ namespace Elbevo.Tests
     {
         public MenuTests()
         {
-            SceneManager.LoadScene("Bootstrap");
-            Until("inputText");
-            Engine.Command("join Gamepad");
-            Until("hostButton");
+            OpenMenu();
         }
 
         private static int PlayerRows() => Engine.Screen().Split(Environment.NewLine).Count(l => l.StartsWith("[ui]  Player "));

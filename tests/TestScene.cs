@@ -44,6 +44,17 @@ namespace Elbevo.Tests
             Engine.Reset();
         }
 
+        /// <summary>
+        /// Starts from the bootstrap scene and joins a gamepad, which shows the main menu.
+        /// </summary>
+        protected static void OpenMenu()
+        {
+            SceneManager.LoadScene("Bootstrap");
+            TestScene.Until("inputText");
+            Engine.Command("join Gamepad");
+            TestScene.Until("hostButton");
+        }
+
         public void Dispose()
         {
             Engine.Reset();

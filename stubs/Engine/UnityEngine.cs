@@ -229,7 +229,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (var scene in SceneManager._loaded.Append(SceneManager._dontDestroyOnLoad).ToList())
+            foreach (var scene in SceneManager._all.ToList())
                 SceneManager.Unload(scene);
             SceneManager._active = null;
             Reflex.Core.SceneInjector._project = null;
@@ -333,10 +333,13 @@ namespace UnityEngine
         }
 
         internal static IEnumerable<T> Objects<T>() =>
-            SceneManager._loaded.Append(SceneManager._dontDestroyOnLoad).SelectMany(s => s._objects).ToList()
+            SceneManager._all.SelectMany(s => s._objects).ToList()
                 .Where(o => o.activeSelf).SelectMany(o => o._components.OfType<T>());
 
         private static List<MonoBehaviour> Behaviours() => Objects<MonoBehaviour>().ToList();
+
+        private static IEnumerable<UIElements.VisualElement> ShownElements() =>
+            Objects<UIElements.UIDocument>().SelectMany(d => d.rootVisualElement.Shown());
 
         public static void Command(string line) => OnMainThread(() => Execute(line));
 
@@ -350,7 +353,7 @@ namespace UnityEngine
             switch (words[0])
             {
                 case "click":
-                    var button = Objects<UIElements.UIDocument>().SelectMany(d => d.rootVisualElement.Shown())
+                    var button = ShownElements()
                         .OfType<UIElements.Button>().FirstOrDefault(b => b.name == arg || b.text == arg);
                     if (button != null)
                         button.Click();
@@ -395,7 +398,7 @@ namespace UnityEngine
         /// </summary>
         public static string Screen()
         {
-            var lines = Objects<UIElements.UIDocument>().SelectMany(d => d.rootVisualElement.Shown())
+            var lines = ShownElements()
                 .Where(e => e.name != null || e is UIElements.TextElement)
                 .Select(e => $"[ui] {(e.focused ? "*" : "")}{e.name} {(e as UIElements.TextElement)?.text}".TrimEnd()).ToList();
             lines.AddRange(Objects<UI.Button>().Select(b => $"[button] {b.name}"));
@@ -432,6 +435,7 @@ namespace UnityEngine.SceneManagement
         private static readonly List<(string, LoadSceneMode)> s_pending = new();
         internal static readonly List<Scene> _loaded = new();
         internal static Scene _dontDestroyOnLoad = new("DontDestroyOnLoad");
+        internal static IEnumerable<Scene> _all => _loaded.Append(_dontDestroyOnLoad);
         internal static Scene _active, _building;
 
         /// <summary>
