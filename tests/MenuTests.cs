@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Elbevo.Services;
 using Elbevo.Services.Interfaces;
@@ -105,6 +106,9 @@ namespace Elbevo.Tests
             Assert.Equal(("localhost", GamePort), (kept.Ip, kept.Port));
             Assert.True(Engine.RunUntil(() => allocated != null));
             Assert.Equal(GamePort, allocated.Port);
+            // The unloaded menu leaves no handler on the lobby client, which lives on.
+            Assert.All(typeof(LobbyClient).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.Name.StartsWith("On")),
+                f => Assert.Null(f.GetValue(SceneInjector.Project.Resolve<ILobbyClient>())));
             other.Stop();
         }
     }

@@ -76,6 +76,7 @@ namespace UnityEngine.UIElements
         private readonly List<VisualElement> _children = new();
         public string name { get; set; }
         public Style style { get; } = new();
+        public object userData { get; set; }
 
         public void Add(VisualElement child) => _children.Add(child);
         public void Clear() => _children.Clear();

@@ -98,7 +98,9 @@ namespace Elbevo.UI.Screens
                     }
                 };
                 root.Add(new Label());
-                root.Add(new Button { text = "Join" });
+                var button = new Button { text = "Join" };
+                button.clicked += () => onJoinClicked?.Invoke((Guid)button.userData);
+                root.Add(button);
                 return root;
             };
             _lobbiesList.bindItem = (item, index) =>
@@ -110,7 +112,7 @@ namespace Elbevo.UI.Screens
                 // shorter names. For example, "Christopher" with 2 players shows "Christophe
                 // (2/4)"; the 4 is a fixed display maximum.
                 label.text = dto.HostName[..Math.Min(10, dto.HostName.Length)] + " (" + dto.NumPlayers + "/4)";
-                button.clicked += () => onJoinClicked?.Invoke(lobbyId);
+                button.userData = lobbyId;
                 // Focus goes to the first Join button, so keyboard or controller navigation starts
                 // in the list.
                 if (index == 0)
@@ -245,11 +247,13 @@ namespace Elbevo.UI.Screens
                 case CurrentLobbyConfig.Host:
                     _currentLobby.style.display = DisplayStyle.Flex;
                     _startGameButton.style.display = new StyleEnum<DisplayStyle>(StyleKeyword.Initial);
+                    _leaveCurrentLobbyButton.style.display = new StyleEnum<DisplayStyle>(StyleKeyword.Initial);
                     _startGameButton.Focus();
                     break;
                 case CurrentLobbyConfig.Join:
                     _currentLobby.style.display = DisplayStyle.Flex;
                     _startGameButton.style.display = DisplayStyle.None;
+                    _leaveCurrentLobbyButton.style.display = new StyleEnum<DisplayStyle>(StyleKeyword.Initial);
                     _leaveCurrentLobbyButton.Focus();
                     break;
                 case CurrentLobbyConfig.HostStarted:

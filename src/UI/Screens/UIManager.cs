@@ -1,6 +1,7 @@
 using System;
 using Elbevo.Services;
 using Elbevo.Services.Interfaces;
+using Elbevo.Services.Models;
 using Reflex.Attributes;
 using TMPro;
 using UnityEngine;
@@ -28,6 +29,10 @@ namespace Elbevo.UI.Screens
         [Inject] private IConnectionInfoProvider _currentGameServer;
 
         #endregion
+
+        private Action<LobbyStateDto> _onPlayerJoined, _onPlayerLeft, _onLobbyCreated;
+        private Action _onHostStarted;
+        private Action<GameServerInfo> _onGameAllocated;
 
         #region Initializations
 
@@ -116,6 +121,11 @@ namespace Elbevo.UI.Screens
 
             _inputHandler.OnInputConnected -= OnInputConnected;
             _lobbyClient.OnConnectedToServices -= OnConnectedToServices;
+            _lobbyClient.OnPlayerJoined -= _onPlayerJoined;
+            _lobbyClient.OnPlayerLeft -= _onPlayerLeft;
+            _lobbyClient.OnLobbyCreated -= _onLobbyCreated;
+            _lobbyClient.OnHostStarted -= _onHostStarted;
+            _lobbyClient.OnGameAllocated -= _onGameAllocated;
         }
 
         #endregion
@@ -167,29 +177,29 @@ namespace Elbevo.UI.Screens
         void RegisterLobbyEvents()
         {
             // Callbacks go through the dispatcher so UI changes run on the main thread.
-            _lobbyClient.OnPlayerJoined += lobbyState =>
+            _lobbyClient.OnPlayerJoined += _onPlayerJoined = lobbyState =>
             {
                 UnityMainThreadDispatcher.Instance.Enqueue(
                     () => { screenManager.UpdateCurrentLobby(lobbyState); });
             };
 
-            _lobbyClient.OnPlayerLeft += lobbyState =>
+            _lobbyClient.OnPlayerLeft += _onPlayerLeft = lobbyState =>
             {
                 UnityMainThreadDispatcher.Instance.Enqueue(
                     () => { screenManager.UpdateCurrentLobby(lobbyState); });
             };
 
-            _lobbyClient.OnLobbyCreated += lobbyState =>
+            _lobbyClient.OnLobbyCreated += _onLobbyCreated = lobbyState =>
             {
                 UnityMainThreadDispatcher.Instance.Enqueue(() => { screenManager.UpdateCurrentLobby(lobbyState); });
             };
 
-            _lobbyClient.OnHostStarted += () =>
+            _lobbyClient.OnHostStarted += _onHostStarted = () =>
             {
                 screenManager.ShowCurrentLobby(CurrentLobbyConfig.HostStarted);
             };
 
-            _lobbyClient.OnGameAllocated += serverInfo =>
+            _lobbyClient.OnGameAllocated += _onGameAllocated = serverInfo =>
             {
                 // The server info is stored before the scene load is queued, so it is already set
                 // when GameScene loads.
