@@ -15,7 +15,7 @@ namespace Elbevo.Game
     public class IntentBuilder
     {
         private PlayerInput _input;
-        private int _localePlayerId;
+        private int _localPlayerId;
 
         private bool _switchBuddyPerformed;
         private bool _carryPerformed;
@@ -23,10 +23,10 @@ namespace Elbevo.Game
         private bool _actionPerformed;
         private bool _switchTaskPerformed;
 
-        public void Init(PlayerInput input, int localePlayerId)
+        public void Init(PlayerInput input, int localPlayerId)
         {
             _input = input;
-            _localePlayerId = localePlayerId;
+            _localPlayerId = localPlayerId;
             // The action map is looked up without throwing; a missing "Player" map is skipped
             // rather than failing.
             _input.actions.FindActionMap("Player", false)?.Enable();
@@ -63,7 +63,7 @@ namespace Elbevo.Game
         public Intent CollectInput(World world, Camera cam)
         {
             var move = _input.actions["Move"].ReadValue<Vector2>();
-            world.GetBaseById((byte)_localePlayerId, out var @base);
+            world.GetBaseById((byte)_localPlayerId, out var @base);
 
             var look = System.Numerics.Vector2.Zero;
             var lockedOnVehicle = false;
