@@ -75,8 +75,6 @@ namespace Elbevo.UI.Screens
             _settingsButton = _root.Q<Button>("settingsButton");
             _exitButton = _root.Q<Button>("exitButton");
 
-            _closeLobbiesButton = _root.Q<Button>("closeLobbiesButton");
-
             _hostButton.clicked += OnHostClicked;
             _lobbyListButton.clicked += OnLobbyListButtonClicked;
             _closeLobbiesButton.clicked += OnCloseLobbiesButtonClicked;
