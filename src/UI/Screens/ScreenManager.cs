@@ -224,11 +224,11 @@ namespace Elbevo.UI.Screens
             _mainMenu.style.display = value ? DisplayStyle.Flex : DisplayStyle.None;
         }
 
-        public void ShowUI(bool b)
+        public void ShowUI(bool value)
         {
             // Initial restores the stylesheet's display value rather than forcing Flex as the
             // other Show methods do.
-            _root.style.display = b ? new StyleEnum<DisplayStyle>(StyleKeyword.Initial) : DisplayStyle.None;
+            _root.style.display = value ? new StyleEnum<DisplayStyle>(StyleKeyword.Initial) : DisplayStyle.None;
         }
 
         /// <summary>
