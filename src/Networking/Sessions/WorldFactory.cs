@@ -13,7 +13,7 @@ namespace Elbevo.Networking.Sessions
         public static World Build(string mapName, int players, byte startBuddies)
         {
             Debug.Log("Should build map: " + mapName);
-            var (heightmap, spawns, box_spawner) = TestMapBuilder.Build();
+            var (heightmap, spawns, boxSpawner) = TestMapBuilder.Build();
 
             // Width and height are taken from the heightmap so the world bounds always match the
             // terrain array.
@@ -28,7 +28,7 @@ namespace Elbevo.Networking.Sessions
                 _maxVehicles = 10,
                 _playerBasePositions = spawns.Take(players).ToArray(),
                 _startBuddies = startBuddies,
-                _boxSpawner = box_spawner
+                _boxSpawner = boxSpawner
             })
             {
                 _heightMap = heightmap

@@ -20,13 +20,13 @@ namespace Elbevo.Services.Mock
             var tokenHandler = new JwtSecurityTokenHandler();
             var signingKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(key));
             var signingCred = new SigningCredentials(signingKey, SecurityAlgorithms.HmacSha256);
-            var ClientClaims = new[]
+            var clientClaims = new[]
             {
                 new Claim("sub", id.ToString()),
                 new Claim("name", $"Player {id.ToString().Substring(0, 4)}"),
             };
             var jwtToken = new JwtSecurityToken(
-                claims: ClientClaims,
+                claims: clientClaims,
                 expires: DateTime.UtcNow.AddHours(1),
                 signingCredentials: signingCred
             );
