@@ -44,7 +44,7 @@ namespace Elbevo.Game
             for (var x = 0; x < xMax; ++x)
             {
                 var vi = z * xMax + x;
-                v[vi].y = heightMap[x, z] * 1f;
+                v[vi].y = heightMap[x, z];
             }
 
             // Centres are recomputed after the corners so they use the new heights.
@@ -90,7 +90,7 @@ namespace Elbevo.Game
             for (var x = 0; x < xMax; ++x)
             {
                 var vi = z * xMax + x;
-                vertices[vi] = new Vector3(x, heightMap[x, z] * 1f, z);
+                vertices[vi] = new Vector3(x, heightMap[x, z], z);
                 // UVs span 0 to 1 across the map; a map one vertex wide divides by zero.
                 uvs[vi] = new Vector2((float)x / (xMax - 1), (float)z / (zMax - 1));
             }
